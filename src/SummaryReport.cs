@@ -50,18 +50,27 @@ namespace SummaryReport
             noDPsCalc = noDps + 1;
             Assembly assem = Assembly.GetExecutingAssembly();
             
-            iTextSharp.text.Color pdfUnitColour = new iTextSharp.text.Color(102, 102, 102);
-            iTextSharp.text.Color alarm = new iTextSharp.text.Color(210, 35, 42);
-            iTextSharp.text.Color go = new iTextSharp.text.Color(64, 174, 73);
-            iTextSharp.text.Color black = new iTextSharp.text.Color(0, 0, 0);
-            iTextSharp.text.Color white = new iTextSharp.text.Color(255, 255, 255);
+            iTextSharp.text.BaseColor pdfUnitColour = new iTextSharp.text.BaseColor(102, 102, 102);
+            iTextSharp.text.BaseColor alarm = new iTextSharp.text.BaseColor(210, 35, 42);
+            iTextSharp.text.BaseColor go = new iTextSharp.text.BaseColor(64, 174, 73);
+            iTextSharp.text.BaseColor black = new iTextSharp.text.BaseColor(0, 0, 0);
+            iTextSharp.text.BaseColor white = new iTextSharp.text.BaseColor(255, 255, 255);
 
 
-            // The system folder's parent is the Windows folder, so this registers its Fonts
-            // subfolder. That is what lets "Arial" resolve for the delta glyph.
-            System.IO.DirectoryInfo dirs = System.IO.Directory.GetParent(System.Environment.GetFolderPath(System.Environment.SpecialFolder.System));
-            string config = System.IO.Path.Combine(dirs.FullName, "Fonts");
-            FontFactory.RegisterDirectory(config);
+            // On Windows the system folder's parent is the Windows folder, so this registers its
+            // Fonts subfolder. That is what lets "Arial" resolve for the delta glyph. Elsewhere
+            // the system folder is "", and the usual font folders of the machine are registered.
+            string systemFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.System);
+            if (systemFolder != "")
+            {
+                System.IO.DirectoryInfo dirs = System.IO.Directory.GetParent(systemFolder);
+                string config = System.IO.Path.Combine(dirs.FullName, "Fonts");
+                FontFactory.RegisterDirectory(config);
+            }
+            else
+            {
+                FontFactory.RegisterDirectories();
+            }
 
             Font deltaFont = iTextSharp.text.FontFactory.GetFont(("Arial"), "Identity-H", true, 10, iTextSharp.text.Font.NORMAL, black);
 
@@ -111,9 +120,11 @@ namespace SummaryReport
             iTextSharp.text.Image logo = iTextSharp.text.Image.GetInstance(file);
             if (LogoImage != null)
             {
-                // A caller-supplied logo replaces the stock one; white is passed as the colour for
-                // transparent pixels.
-                logo = iTextSharp.text.Image.GetInstance(LogoImage, white);
+                // A caller-supplied logo replaces the stock one. It is handed over as PNG bytes, so
+                // transparent pixels show the white page beneath.
+                MemoryStream logoPng = new MemoryStream();
+                LogoImage.Save(logoPng, ImageFormat.Png);
+                logo = iTextSharp.text.Image.GetInstance(logoPng.ToArray());
             }
             logo.ScaleToFit(50f, 50f);
 
@@ -1928,8 +1939,10 @@ namespace SummaryReport
                 deviceTop = 830;
             }
 
-            // Transparent pixels in the graph are rendered as white.
-            iTextSharp.text.Image imgGraph = iTextSharp.text.Image.GetInstance(GraphImage, white);
+            // The graph is handed over as PNG bytes; its transparent pixels show the white page.
+            MemoryStream graphPng = new MemoryStream();
+            GraphImage.Save(graphPng, ImageFormat.Png);
+            iTextSharp.text.Image imgGraph = iTextSharp.text.Image.GetInstance(graphPng.ToArray());
             // The graph keeps its aspect ratio within the full width and the height left above a
             // 20-point margin.
             imgGraph.ScaleToFit(570, deviceTop - 20);
