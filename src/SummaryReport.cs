@@ -1274,11 +1274,11 @@ namespace SummaryReport
                                     // A single run covering the whole session is shortened by one
                                     // sample, to match the time-in-alarm adjustment above.
                                     // Example: 10 readings at 60 s, all in alarm, give one run of
-                                    // 600, which is at least (10 - 1) * 60 = 540, so the longest
-                                    // alarm becomes 540.
+                                    // 600, which is more than (10 - 1) * 60 = 540, so the longest
+                                    // alarm becomes 540; a run of 9 readings is 540 and stays.
                                     if (alarmDurations.Count == 1)
                                     {
-                                        if (alarmDurations[0] >= (numberOfReadings - 1) * SampleRate)
+                                        if (alarmDurations[0] > (numberOfReadings - 1) * SampleRate)
                                         {
                                             longestAlarm = longestAlarm - SampleRate;
                                         }
@@ -1422,7 +1422,7 @@ namespace SummaryReport
                                     // alarm.
                                     if (alarmDurations2.Count == 1)
                                     {
-                                        if (alarmDurations2[0] >= (numberOfReadings - 1) * SampleRate)
+                                        if (alarmDurations2[0] > (numberOfReadings - 1) * SampleRate)
                                         {
                                             longestAlarm2 = longestAlarm2 - SampleRate;
                                         }

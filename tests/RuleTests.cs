@@ -38,12 +38,21 @@ namespace SummaryReport.Tests
         }
 
         [Fact]
-        public void Every_reading_in_alarm_counts_one_sample_less()
+        public void Only_a_run_of_every_reading_counts_one_sample_less()
         {
             // Ten readings at 60 s, all at both limits: one run of 600 s, shown as 9m.
-            Session session = new Session().Channel(1, "Air", "°C", 1, 1, 1, 1, 1, 1, 1, 1, 1, 1).Limits(1, 1, 1);
-            List<string> block = session.Render().From("Air", 31);
+            Session all = new Session().Channel(1, "Air", "°C", 1, 1, 1, 1, 1, 1, 1, 1, 1, 1).Limits(1, 1, 1);
+            List<string> block = all.Render().From("Air", 31);
             Assert.Equal(new[] { "1", "1", "9m", "9m", "9m", "9m" }, new[] { block[10], block[11], block[17], block[18], block[29], block[30] });
+
+            // Five readings at 10 s, all but the first in alarm: one run of 40 s, kept whole on either side.
+            Session allButOne = new Session { SampleRate = 10 }
+                .Channel(1, "Air", "°C", 30, 31, 32, 33, 34).Limits(1, null, 31)
+                .Channel(2, "Floor", "°C", -30, -31, -32, -33, -34).Limits(2, -31, null);
+            Pdf pdf = allButOne.Render();
+            List<string> high = pdf.From("Air", 31), low = pdf.From("Floor", 31);
+            Assert.Equal(new[] { "1", "40s", "40s" }, new[] { high[11], high[18], high[30] });
+            Assert.Equal(new[] { "1", "40s", "40s" }, new[] { low[10], low[17], low[29] });
         }
 
         [Fact]
