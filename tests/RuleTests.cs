@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using Xunit;
 
 namespace SummaryReport.Tests
@@ -11,6 +12,17 @@ namespace SummaryReport.Tests
         static Tuple<int, double> At(int seconds, double reading)
         {
             return Tuple.Create(seconds, reading);
+        }
+
+        // Channel "Air" with a high limit and its mirror "Floor" (every reading negated) with the
+        // same low limit; gives each side's alarm occurrences, total time in alarm and longest alarm.
+        static string[][] HighAndLow(Session session, double limit, params Tuple<int, double>[] readings)
+        {
+            session.Channel(1, "Air", "°C", false, readings).Limits(1, null, limit)
+                .Channel(2, "Floor", "°C", false, readings.Select(r => At(r.Item1, -r.Item2)).ToArray()).Limits(2, -limit, null);
+            Pdf pdf = session.Render();
+            List<string> high = pdf.From("Air", 31), low = pdf.From("Floor", 31);
+            return new[] { new[] { high[11], high[18], high[30] }, new[] { low[10], low[17], low[29] } };
         }
 
         [Theory]
@@ -28,13 +40,8 @@ namespace SummaryReport.Tests
         public void Alarm_runs_are_split_by_any_gap_other_than_the_sample_rate()
         {
             // Alarm readings at 0, 60 | 90, 150 | 300: a gap of 30 s and one of 150 s each close a run.
-            Session session = new Session()
-                .Channel(1, "Air", "°C", false, At(0, 9), At(60, 9), At(90, 9), At(150, 9), At(300, 9), At(360, 1)).Limits(1, null, 9)
-                .Channel(2, "Floor", "°C", false, At(0, -9), At(60, -9), At(90, -9), At(150, -9), At(300, -9), At(360, -1)).Limits(2, -9, null);
-            Pdf pdf = session.Render();
-            List<string> high = pdf.From("Air", 31), low = pdf.From("Floor", 31);
-            Assert.Equal(new[] { "3", "5m", "2m" }, new[] { high[11], high[18], high[30] });
-            Assert.Equal(new[] { "3", "5m", "2m" }, new[] { low[10], low[17], low[29] });
+            Assert.Equal(new[] { new[] { "3", "5m", "2m" }, new[] { "3", "5m", "2m" } },
+                HighAndLow(new Session(), 9, At(0, 9), At(60, 9), At(90, 9), At(150, 9), At(300, 9), At(360, 1)));
         }
 
         [Fact]
@@ -46,13 +53,8 @@ namespace SummaryReport.Tests
             Assert.Equal(new[] { "1", "1", "9m", "9m", "9m", "9m" }, new[] { block[10], block[11], block[17], block[18], block[29], block[30] });
 
             // Five readings at 10 s, all but the first in alarm: one run of 40 s, kept whole on either side.
-            Session allButOne = new Session { SampleRate = 10 }
-                .Channel(1, "Air", "°C", 30, 31, 32, 33, 34).Limits(1, null, 31)
-                .Channel(2, "Floor", "°C", -30, -31, -32, -33, -34).Limits(2, -31, null);
-            Pdf pdf = allButOne.Render();
-            List<string> high = pdf.From("Air", 31), low = pdf.From("Floor", 31);
-            Assert.Equal(new[] { "1", "40s", "40s" }, new[] { high[11], high[18], high[30] });
-            Assert.Equal(new[] { "1", "40s", "40s" }, new[] { low[10], low[17], low[29] });
+            Assert.Equal(new[] { new[] { "1", "40s", "40s" }, new[] { "1", "40s", "40s" } },
+                HighAndLow(new Session { SampleRate = 10 }, 31, At(0, 30), At(10, 31), At(20, 32), At(30, 33), At(40, 34)));
         }
 
         [Fact]

@@ -85,6 +85,7 @@ namespace SummaryReport.Tests
     {
         public readonly PdfReader Reader;
         public readonly List<List<string>> Pages = new List<List<string>>();
+        public readonly List<string> Shown;
 
         public Pdf(byte[] bytes)
         {
@@ -95,19 +96,14 @@ namespace SummaryReport.Tests
                 Pages.Add(Regex.Matches(content, @"\(((?:\\.|[^\\)])*)\)Tj")
                     .Cast<Match>().Select(m => Regex.Replace(m.Groups[1].Value, @"\\(.)", "$1")).ToList());
             }
-        }
-
-        public List<string> Shown
-        {
-            get { return Pages.SelectMany(p => p).ToList(); }
+            Shown = Pages.SelectMany(p => p).ToList();
         }
 
         // The count strings shown from the first one that equals first.
         public List<string> From(string first, int count)
         {
-            List<string> shown = Shown;
-            int at = shown.IndexOf(first);
-            return at < 0 ? new List<string>() : shown.Skip(at).Take(count).ToList();
+            int at = Shown.IndexOf(first);
+            return at < 0 ? new List<string>() : Shown.Skip(at).Take(count).ToList();
         }
 
         // The widths of the images drawn on a page.
