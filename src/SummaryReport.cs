@@ -246,20 +246,18 @@ namespace SummaryReport
             {
                 foreach (DataRow dr in AlarmSettings.Rows)
                 {
-                    // Inside this loop maxv holds the low alarm limit and minv holds the high
-                    // limit, which is why each is compared the "wrong" way round in the filter
-                    // below. The starting values of plus or minus one million mean a limit left as
+                    // The starting values of plus or minus one million mean a limit left as
                     // DBNull can never match a real reading, so only the limits actually set can
                     // mark the device as triggered.
-                    double minv = 1000000, maxv = -1000000;
+                    double highLimit = 1000000, lowLimit = -1000000;
 
                     if (dr["LowAlarm"] != System.DBNull.Value)
                     {
-                        maxv = Convert.ToDouble(dr["lowAlarm"], CultureInfo.InvariantCulture);
+                        lowLimit = Convert.ToDouble(dr["LowAlarm"], CultureInfo.InvariantCulture);
                     }
                     if (dr["HighAlarm"] != System.DBNull.Value)
                     {
-                        minv = Convert.ToDouble(dr["highAlarm"], CultureInfo.InvariantCulture);
+                        highLimit = Convert.ToDouble(dr["HighAlarm"], CultureInfo.InvariantCulture);
                     }
 
                     DataView alarmView = new DataView(readings);
@@ -267,7 +265,7 @@ namespace SummaryReport
                     // uses the current culture, so a comma decimal separator is swapped for a
                     // point. Without this, a limit of 2,5 would break the expression or be read
                     // wrongly on comma-decimal systems.
-                    alarmView.RowFilter = "Channel = " + dr["Channel"] + " and (Reading >= " + minv.ToString().Replace(",", ".") + " or Reading <= " + maxv.ToString().Replace(",",".") +")";
+                    alarmView.RowFilter = "Channel = " + dr["Channel"] + " and (Reading >= " + highLimit.ToString().Replace(",", ".") + " or Reading <= " + lowLimit.ToString().Replace(",",".") +")";
 
                     if (alarmView.Count > 0)
                     {
@@ -1187,22 +1185,22 @@ namespace SummaryReport
 
                         if (AlarmSettings.Rows.Count > 0)
                         {
-                            double max = -1000000;
+                            double lowLimit = -1000000;
                             foreach (DataRow dr in AlarmSettings.Rows)
                             {
                                 if (Convert.ToInt32(dr["Channel"]) == kvp.Key)
                                 {
                                     if (dr["LowAlarm"] != System.DBNull.Value)
                                     {
-                                        max = Convert.ToDouble(dr["LowAlarm"], CultureInfo.InvariantCulture);
+                                        lowLimit = Convert.ToDouble(dr["LowAlarm"], CultureInfo.InvariantCulture);
                                     }
 
                                     
                                     DataView alarmView = new DataView(readings);
-                                    // If LowAlarm is DBNull, max stays at -1000000, so the filter
-                                    // matches nothing and the low side falls through to "Not Set"
-                                    // below.
-                                    alarmView.RowFilter = "Channel = " + dr["Channel"] + " and Reading <= " + max.ToString().Replace(",", ".");
+                                    // If LowAlarm is DBNull, lowLimit stays at -1000000, so the
+                                    // filter matches nothing and the low side falls through to "Not
+                                    // Set" below.
+                                    alarmView.RowFilter = "Channel = " + dr["Channel"] + " and Reading <= " + lowLimit.ToString().Replace(",", ".");
                                     alarmView.Sort = "ReadingDateTime ASC";
                                     
 
@@ -1225,7 +1223,7 @@ namespace SummaryReport
                                         deviceStatus = redReading;
                                         // The status cell shows the alarm limit in red when
                                         // triggered, not the reading that tripped it.
-                                        deviceStatusString = max.ToString("N" + noDps) + readingsView[0]["ChannelUnit"].ToString();
+                                        deviceStatusString = lowLimit.ToString("N" + noDps) + readingsView[0]["ChannelUnit"].ToString();
                                         img = alarmTriggered;
 
                                         // Splits the alarm readings into runs of consecutive
@@ -1295,10 +1293,10 @@ namespace SummaryReport
                             // than "N/A".
                             if (deviceStatus != redReading)
                             {
-                                if (max > -1000000)
+                                if (lowLimit > -1000000)
                                 {
                                     deviceStatus = greenReading;
-                                    deviceStatusString = max.ToString("N" + noDps) + readingsView[0]["ChannelUnit"].ToString();
+                                    deviceStatusString = lowLimit.ToString("N" + noDps) + readingsView[0]["ChannelUnit"].ToString();
                                     img = alarmSet;
                                 }
                                 else
@@ -1350,22 +1348,22 @@ namespace SummaryReport
 
                         if (AlarmSettings.Rows.Count > 0)
                         {
-                            double minv = 1000000;
+                            double highLimit = 1000000;
                             foreach (DataRow dr in AlarmSettings.Rows)
                             {
                                 if (Convert.ToInt32(dr["Channel"]) == kvp.Key)
                                 {
                                     if (dr["HighAlarm"] != System.DBNull.Value)
                                     {
-                                        minv = Convert.ToDouble(dr["HighAlarm"], CultureInfo.InvariantCulture);
+                                        highLimit = Convert.ToDouble(dr["HighAlarm"], CultureInfo.InvariantCulture);
                                     }
 
                                     
                                     DataView alarmView = new DataView(readings);
                                     // Mirror of the low-alarm logic. A DBNull HighAlarm leaves
-                                    // minv at 1000000, so the filter matches nothing and the high
-                                    // side shows "Not Set".
-                                    alarmView.RowFilter = "Channel = " + dr["Channel"] + " and Reading >= " + minv.ToString().Replace(",", ".");
+                                    // highLimit at 1000000, so the filter matches nothing and the
+                                    // high side shows "Not Set".
+                                    alarmView.RowFilter = "Channel = " + dr["Channel"] + " and Reading >= " + highLimit.ToString().Replace(",", ".");
                                     alarmView.Sort = "ReadingDateTime ASC";
                                     
 
@@ -1382,7 +1380,7 @@ namespace SummaryReport
                                         }
                                         lastTriggered2 = Convert.ToDateTime(alarmView[0]["ReadingDateTime"]);
                                         deviceStatus = redReading;
-                                        deviceStatusString = minv.ToString("N" + noDps) + readingsView[0]["ChannelUnit"].ToString();
+                                        deviceStatusString = highLimit.ToString("N" + noDps) + readingsView[0]["ChannelUnit"].ToString();
 
                                         // Same run splitting as for the low alarm; each exact
                                         // SampleRate gap extends the run.
@@ -1432,12 +1430,12 @@ namespace SummaryReport
                             }
                             if (deviceStatus != redReading)
                             {
-                                // A minv below 1000000 means a high limit was set but never
+                                // A highLimit below 1000000 means the limit was set but never
                                 // reached.
-                                if (minv < 1000000)
+                                if (highLimit < 1000000)
                                 {
                                     deviceStatus = greenReading;
-                                    deviceStatusString = minv.ToString("N" + noDps) + readingsView[0]["ChannelUnit"].ToString();
+                                    deviceStatusString = highLimit.ToString("N" + noDps) + readingsView[0]["ChannelUnit"].ToString();
                                     img2 = alarmSet;
                                 }
                                 else
