@@ -456,72 +456,72 @@ namespace SummaryReport
             }
             else
             {
-                PdfPTable SignatuableTable = new PdfPTable(2);
-                SignatuableTable.TotalWidth = 300f;
-                SignatuableTable.HorizontalAlignment = Element.ALIGN_CENTER;
-                float[] signatureWidth = new float[] { 120, 180 };
-                SignatuableTable.SetWidths(signatureWidth);
+                PdfPTable deviceInfo = new PdfPTable(2);
+                deviceInfo.TotalWidth = 300f;
+                deviceInfo.HorizontalAlignment = Element.ALIGN_CENTER;
+                float[] deviceInfoWidth = new float[] { 120, 180 };
+                deviceInfo.SetWidths(deviceInfoWidth);
 
                 logoCell = new PdfPCell(new Phrase("First Reading", subHeader));
                 logoCell.Border = 0;
                 logoCell.HorizontalAlignment = Element.ALIGN_RIGHT;
                 logoCell.VerticalAlignment = Element.ALIGN_TOP;
-                SignatuableTable.AddCell(logoCell);
+                deviceInfo.AddCell(logoCell);
                 logoCell = new PdfPCell(new Phrase(getDate(start, dateformat, timeformat), label));
                 logoCell.Border = 0;
                 logoCell.VerticalAlignment = Element.ALIGN_TOP;
                 logoCell.PaddingLeft = 10f;
-                SignatuableTable.AddCell(logoCell);
+                deviceInfo.AddCell(logoCell);
                 logoCell = new PdfPCell(new Phrase("Last Reading", subHeader));
                 logoCell.Border = 0;
                 logoCell.HorizontalAlignment = Element.ALIGN_RIGHT;
                 logoCell.VerticalAlignment = Element.ALIGN_TOP;
-                SignatuableTable.AddCell(logoCell);
+                deviceInfo.AddCell(logoCell);
                 logoCell = new PdfPCell(new Phrase(getDate(end, dateformat, timeformat), label));
                 logoCell.Border = 0;
                 logoCell.VerticalAlignment = Element.ALIGN_TOP;
                 logoCell.PaddingLeft = 10f;
-                SignatuableTable.AddCell(logoCell);
+                deviceInfo.AddCell(logoCell);
                 logoCell = new PdfPCell(new Phrase("Elapsed Time", subHeader));
                 logoCell.Border = 0;
                 logoCell.HorizontalAlignment = Element.ALIGN_RIGHT;
                 logoCell.VerticalAlignment = Element.ALIGN_TOP;
-                SignatuableTable.AddCell(logoCell);
+                deviceInfo.AddCell(logoCell);
                 logoCell = new PdfPCell(new Phrase(elapsedTime, label));
                 logoCell.Border = 0;
                 logoCell.VerticalAlignment = Element.ALIGN_TOP;
                 logoCell.PaddingLeft = 10f;
-                SignatuableTable.AddCell(logoCell);
+                deviceInfo.AddCell(logoCell);
                 logoCell = new PdfPCell(new Phrase("Total Readings", subHeader));
                 logoCell.Border = 0;
                 logoCell.HorizontalAlignment = Element.ALIGN_RIGHT;
                 logoCell.VerticalAlignment = Element.ALIGN_TOP;
-                SignatuableTable.AddCell(logoCell);
+                deviceInfo.AddCell(logoCell);
                 logoCell = new PdfPCell(new Phrase(numberOfReadings.ToString(), label));
                 logoCell.Border = 0;
                 logoCell.VerticalAlignment = Element.ALIGN_TOP;
                 logoCell.PaddingLeft = 10f;
-                SignatuableTable.AddCell(logoCell);
+                deviceInfo.AddCell(logoCell);
                 logoCell = new PdfPCell(new Phrase("Alarm", subHeader));
                 logoCell.Border = 0;
                 logoCell.HorizontalAlignment = Element.ALIGN_RIGHT;
                 logoCell.VerticalAlignment = Element.ALIGN_TOP;
-                SignatuableTable.AddCell(logoCell);
+                deviceInfo.AddCell(logoCell);
                 logoCell = new PdfPCell(new Phrase(deviceStatusString, deviceStatus));
                 logoCell.Border = 0;
                 logoCell.VerticalAlignment = Element.ALIGN_TOP;
                 logoCell.PaddingLeft = 10f;
-                SignatuableTable.AddCell(logoCell);
+                deviceInfo.AddCell(logoCell);
                 logoCell = new PdfPCell(new Phrase("Logging Rate", subHeader));
                 logoCell.Border = 0;
                 logoCell.HorizontalAlignment = Element.ALIGN_RIGHT;
                 logoCell.VerticalAlignment = Element.ALIGN_TOP;
-                SignatuableTable.AddCell(logoCell);
+                deviceInfo.AddCell(logoCell);
                 logoCell = new PdfPCell(new Phrase(sampleRate, label));
                 logoCell.Border = 0;
                 logoCell.VerticalAlignment = Element.ALIGN_TOP;
                 logoCell.PaddingLeft = 10f;
-                SignatuableTable.AddCell(logoCell);
+                deviceInfo.AddCell(logoCell);
 
                 // Empty filler cells keep the two-column grid aligned when there is no start mode.
                 if (StartMode != "" && StartMode != null)
@@ -530,12 +530,12 @@ namespace SummaryReport
                     logoCell.Border = 0;
                     logoCell.HorizontalAlignment = Element.ALIGN_RIGHT;
                     logoCell.VerticalAlignment = Element.ALIGN_MIDDLE;
-                    SignatuableTable.AddCell(logoCell);
+                    deviceInfo.AddCell(logoCell);
                     logoCell = new PdfPCell(new Phrase(StartMode, label));
                     logoCell.Border = 0;
                     logoCell.VerticalAlignment = Element.ALIGN_MIDDLE;
                     logoCell.PaddingLeft = 10f;
-                    SignatuableTable.AddCell(logoCell);
+                    deviceInfo.AddCell(logoCell);
                 }
                 else
                 {
@@ -543,12 +543,12 @@ namespace SummaryReport
                     logoCell.Border = 0;
                     logoCell.HorizontalAlignment = Element.ALIGN_RIGHT;
                     logoCell.VerticalAlignment = Element.ALIGN_MIDDLE;
-                    SignatuableTable.AddCell(logoCell);
+                    deviceInfo.AddCell(logoCell);
                     logoCell = new PdfPCell(new Phrase("", label));
                     logoCell.Border = 0;
                     logoCell.VerticalAlignment = Element.ALIGN_MIDDLE;
                     logoCell.PaddingLeft = 10f;
-                    SignatuableTable.AddCell(logoCell);
+                    deviceInfo.AddCell(logoCell);
                 }
 
                 if (MemoryFull != "" && MemoryFull != null)
@@ -557,12 +557,12 @@ namespace SummaryReport
                     logoCell.Border = 0;
                     logoCell.HorizontalAlignment = Element.ALIGN_RIGHT;
                     logoCell.VerticalAlignment = Element.ALIGN_MIDDLE;
-                    SignatuableTable.AddCell(logoCell);
+                    deviceInfo.AddCell(logoCell);
                     logoCell = new PdfPCell(new Phrase(MemoryFull, label));
                     logoCell.Border = 0;
                     logoCell.VerticalAlignment = Element.ALIGN_MIDDLE;
                     logoCell.PaddingLeft = 10f;
-                    SignatuableTable.AddCell(logoCell);
+                    deviceInfo.AddCell(logoCell);
                 }
                 else
                 {
@@ -570,12 +570,12 @@ namespace SummaryReport
                     logoCell.Border = 0;
                     logoCell.HorizontalAlignment = Element.ALIGN_RIGHT;
                     logoCell.VerticalAlignment = Element.ALIGN_MIDDLE;
-                    SignatuableTable.AddCell(logoCell);
+                    deviceInfo.AddCell(logoCell);
                     logoCell = new PdfPCell(new Phrase("", label));
                     logoCell.Border = 0;
                     logoCell.VerticalAlignment = Element.ALIGN_MIDDLE;
                     logoCell.PaddingLeft = 10f;
-                    SignatuableTable.AddCell(logoCell);
+                    deviceInfo.AddCell(logoCell);
                 }
 
                 
@@ -583,20 +583,20 @@ namespace SummaryReport
 
                 signaturePanel.TotalWidth = 570f;
                 signaturePanel.HorizontalAlignment = Element.ALIGN_CENTER;
-                float[] signaturePanelRows = new float[] { 300f, 270f };
-                signaturePanel.SetWidths(signaturePanelRows);
+                float[] signaturePanelWidths = new float[] { 300f, 270f };
+                signaturePanel.SetWidths(signaturePanelWidths);
 
-                logoCell = new PdfPCell(SignatuableTable);
+                logoCell = new PdfPCell(deviceInfo);
                 logoCell.Border = 0;
                 logoCell.VerticalAlignment = Element.ALIGN_TOP;
                 logoCell.PaddingLeft = 10f;
                 signaturePanel.AddCell(logoCell);
 
-                PdfPTable Signatures2 = new PdfPTable(2);
-                Signatures2.TotalWidth = 270f;
-                Signatures2.HorizontalAlignment = Element.ALIGN_CENTER;
-                float[] Signatures2Widths = new float[] { 90, 180};
-                Signatures2.SetWidths(Signatures2Widths);
+                PdfPTable signatureBox = new PdfPTable(2);
+                signatureBox.TotalWidth = 270f;
+                signatureBox.HorizontalAlignment = Element.ALIGN_CENTER;
+                float[] signatureBoxWidths = new float[] { 90, 180};
+                signatureBox.SetWidths(signatureBoxWidths);
 
                 DataRow SignatureRow = null;
                 // An empty Signatures table still draws the box, with every field shown as "N/A".
@@ -616,7 +616,7 @@ namespace SummaryReport
                 logoCell.VerticalAlignment = Element.ALIGN_MIDDLE;
                 logoCell.HorizontalAlignment = Element.ALIGN_RIGHT;
                 logoCell.PaddingRight = 10f;
-                Signatures2.AddCell(logoCell);
+                signatureBox.AddCell(logoCell);
                 if (SignatureRow != null)
                 {
                     if (SignatureRow["InitialisedBy"] != System.DBNull.Value)
@@ -639,7 +639,7 @@ namespace SummaryReport
                 logoCell.VerticalAlignment = Element.ALIGN_MIDDLE;
                 logoCell.HorizontalAlignment = Element.ALIGN_LEFT;
                 logoCell.PaddingLeft = 10f;
-                Signatures2.AddCell(logoCell); 
+                signatureBox.AddCell(logoCell); 
                 logoCell = new PdfPCell(new Phrase("Company", grey));
                 logoCell.BorderWidthTop = 0;
                 logoCell.BorderColorLeft = pdfUnitColour;
@@ -648,7 +648,7 @@ namespace SummaryReport
                 logoCell.VerticalAlignment = Element.ALIGN_MIDDLE;
                 logoCell.HorizontalAlignment = Element.ALIGN_RIGHT;
                 logoCell.PaddingRight = 10f;
-                Signatures2.AddCell(logoCell);
+                signatureBox.AddCell(logoCell);
                 if (SignatureRow != null)
                 {
                     if (SignatureRow["InitialisedByCompany"] != System.DBNull.Value)
@@ -671,7 +671,7 @@ namespace SummaryReport
                 logoCell.VerticalAlignment = Element.ALIGN_MIDDLE;
                 logoCell.HorizontalAlignment = Element.ALIGN_LEFT;
                 logoCell.PaddingLeft = 10f;
-                Signatures2.AddCell(logoCell);
+                signatureBox.AddCell(logoCell);
                 logoCell = new PdfPCell(new Phrase("Date/Time", grey));
                 logoCell.BorderColorBottom = pdfUnitColour;
                 logoCell.BorderWidthTop = 0;
@@ -680,7 +680,7 @@ namespace SummaryReport
                 logoCell.VerticalAlignment = Element.ALIGN_MIDDLE;
                 logoCell.HorizontalAlignment = Element.ALIGN_RIGHT;
                 logoCell.PaddingRight = 10f;
-                Signatures2.AddCell(logoCell);
+                signatureBox.AddCell(logoCell);
                 if (SignatureRow != null)
                 {
                     if (SignatureRow["InitialisedByDate"] != System.DBNull.Value)
@@ -705,7 +705,7 @@ namespace SummaryReport
                 logoCell.VerticalAlignment = Element.ALIGN_MIDDLE;
                 logoCell.HorizontalAlignment = Element.ALIGN_LEFT;
                 logoCell.PaddingLeft = 10f;
-                Signatures2.AddCell(logoCell); 
+                signatureBox.AddCell(logoCell); 
                 logoCell = new PdfPCell(new Phrase("Stopped By", grey));
                 logoCell.BorderWidthTop = 0;
                 logoCell.BorderColorLeft = pdfUnitColour;
@@ -714,7 +714,7 @@ namespace SummaryReport
                 logoCell.VerticalAlignment = Element.ALIGN_MIDDLE;
                 logoCell.HorizontalAlignment = Element.ALIGN_RIGHT;
                 logoCell.PaddingRight = 10f;
-                Signatures2.AddCell(logoCell);
+                signatureBox.AddCell(logoCell);
                 if (SignatureRow != null)
                 {
                     if (SignatureRow["StoppedBy"] != System.DBNull.Value)
@@ -737,7 +737,7 @@ namespace SummaryReport
                 logoCell.VerticalAlignment = Element.ALIGN_MIDDLE;
                 logoCell.HorizontalAlignment = Element.ALIGN_LEFT;
                 logoCell.PaddingLeft = 10f;
-                Signatures2.AddCell(logoCell);
+                signatureBox.AddCell(logoCell);
                 logoCell = new PdfPCell(new Phrase("Company", grey));
                 logoCell.BorderWidthTop = 0;
                 logoCell.BorderColorLeft = pdfUnitColour;
@@ -746,7 +746,7 @@ namespace SummaryReport
                 logoCell.VerticalAlignment = Element.ALIGN_MIDDLE;
                 logoCell.HorizontalAlignment = Element.ALIGN_RIGHT;
                 logoCell.PaddingRight = 10f;
-                Signatures2.AddCell(logoCell);
+                signatureBox.AddCell(logoCell);
                 if (SignatureRow != null)
                 {
                     if (SignatureRow["StoppedByCompany"] != System.DBNull.Value)
@@ -769,7 +769,7 @@ namespace SummaryReport
                 logoCell.VerticalAlignment = Element.ALIGN_MIDDLE;
                 logoCell.HorizontalAlignment = Element.ALIGN_LEFT;
                 logoCell.PaddingLeft = 10f;
-                Signatures2.AddCell(logoCell); 
+                signatureBox.AddCell(logoCell); 
                 logoCell = new PdfPCell(new Phrase("Date/Time", grey));
                 logoCell.BorderColorBottom = pdfUnitColour;
                 logoCell.BorderWidthTop = 0;
@@ -778,7 +778,7 @@ namespace SummaryReport
                 logoCell.VerticalAlignment = Element.ALIGN_MIDDLE;
                 logoCell.HorizontalAlignment = Element.ALIGN_RIGHT;
                 logoCell.PaddingRight = 10f;
-                Signatures2.AddCell(logoCell);
+                signatureBox.AddCell(logoCell);
                 if (SignatureRow != null)
                 {
                     if (SignatureRow["StoppedByDate"] != System.DBNull.Value)
@@ -801,7 +801,7 @@ namespace SummaryReport
                 logoCell.VerticalAlignment = Element.ALIGN_MIDDLE;
                 logoCell.HorizontalAlignment = Element.ALIGN_LEFT;
                 logoCell.PaddingLeft = 10f;
-                Signatures2.AddCell(logoCell); 
+                signatureBox.AddCell(logoCell); 
                 logoCell = new PdfPCell(new Phrase("Approved By", grey));
                 logoCell.BorderWidthTop = 0;
                 logoCell.BorderColorLeft = pdfUnitColour;
@@ -810,7 +810,7 @@ namespace SummaryReport
                 logoCell.VerticalAlignment = Element.ALIGN_MIDDLE;
                 logoCell.HorizontalAlignment = Element.ALIGN_RIGHT;
                 logoCell.PaddingRight = 10f;
-                Signatures2.AddCell(logoCell);
+                signatureBox.AddCell(logoCell);
                 if (SignatureRow != null)
                 {
                     if (SignatureRow["ApprovedBy"] != System.DBNull.Value)
@@ -833,7 +833,7 @@ namespace SummaryReport
                 logoCell.VerticalAlignment = Element.ALIGN_MIDDLE;
                 logoCell.HorizontalAlignment = Element.ALIGN_LEFT;
                 logoCell.PaddingLeft = 10f;
-                Signatures2.AddCell(logoCell);
+                signatureBox.AddCell(logoCell);
                 logoCell = new PdfPCell(new Phrase("Company", grey));
                 logoCell.BorderWidthTop = 0;
                 logoCell.BorderColorLeft = pdfUnitColour;
@@ -842,7 +842,7 @@ namespace SummaryReport
                 logoCell.VerticalAlignment = Element.ALIGN_MIDDLE;
                 logoCell.HorizontalAlignment = Element.ALIGN_RIGHT;
                 logoCell.PaddingRight = 10f;
-                Signatures2.AddCell(logoCell);
+                signatureBox.AddCell(logoCell);
                 if (SignatureRow != null)
                 {
                     if (SignatureRow["ApprovedByCompany"] != System.DBNull.Value)
@@ -865,7 +865,7 @@ namespace SummaryReport
                 logoCell.VerticalAlignment = Element.ALIGN_MIDDLE;
                 logoCell.HorizontalAlignment = Element.ALIGN_LEFT;
                 logoCell.PaddingLeft = 10f;
-                Signatures2.AddCell(logoCell);
+                signatureBox.AddCell(logoCell);
                 logoCell = new PdfPCell(new Phrase("Date/Time", grey));
                 logoCell.BorderColorBottom = pdfUnitColour;
                 logoCell.BorderWidthTop = 0;
@@ -874,7 +874,7 @@ namespace SummaryReport
                 logoCell.VerticalAlignment = Element.ALIGN_MIDDLE;
                 logoCell.HorizontalAlignment = Element.ALIGN_RIGHT;
                 logoCell.PaddingRight = 10f;
-                Signatures2.AddCell(logoCell);
+                signatureBox.AddCell(logoCell);
                 if (SignatureRow != null)
                 {
                     if (SignatureRow["ApprovedByDate"] != System.DBNull.Value)
@@ -897,9 +897,9 @@ namespace SummaryReport
                 logoCell.VerticalAlignment = Element.ALIGN_MIDDLE;
                 logoCell.HorizontalAlignment = Element.ALIGN_LEFT;
                 logoCell.PaddingLeft = 10f;
-                Signatures2.AddCell(logoCell);
+                signatureBox.AddCell(logoCell);
 
-                logoCell = new PdfPCell(Signatures2);
+                logoCell = new PdfPCell(signatureBox);
                 logoCell.Border = 0;
                 logoCell.VerticalAlignment = Element.ALIGN_MIDDLE;
                 logoCell.PaddingLeft = 10f;
