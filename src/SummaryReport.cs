@@ -920,14 +920,14 @@ namespace SummaryReport
                 readingsView.Sort = "Reading asc, ReadingDateTime asc";
                 Dictionary<string, bool> channelInfo = kvp.Value;
                 string channelData = "";
-                bool resettable = false;
+                bool showMeanKinetic = false;
 
                 // Only the first entry of the inner dictionary is used: its key is the channel
                 // title and its value says whether mean kinetic temperature is shown.
                 foreach (KeyValuePair<string, bool> kvp2 in channelInfo)
                 {
                     channelData = kvp2.Key;
-                    resettable = kvp2.Value;
+                    showMeanKinetic = kvp2.Value;
                     break;
                 }
 
@@ -1163,8 +1163,8 @@ namespace SummaryReport
                         alarmTable1.TotalWidth = 135f;
                         alarmTable1.LockedWidth = true;
                         alarmTable1.HorizontalAlignment = Element.ALIGN_CENTER;
-                        float[] alarmTable2Width = new float[] { 70, 65 };
-                        alarmTable1.SetWidths(alarmTable2Width);
+                        float[] lowAlarmWidth = new float[] { 70, 65 };
+                        alarmTable1.SetWidths(lowAlarmWidth);
                         logoCell = new PdfPCell(new Phrase("Low Alarm", subHeader));
                         logoCell.PaddingLeft = 5;
                         logoCell.Border = 0;
@@ -1177,7 +1177,7 @@ namespace SummaryReport
                         // -1 marks "no settings row for this channel". The count cells print it as
                         // "N/A", and getElapsed prints "N/A" for any duration of 0 or less.
                         int numberOfAlarms = -1, timeInAlarms = -1;
-                        DateTime? lastTriggered = null;
+                        DateTime? firstTriggered = null;
                         int longestAlarm = -1;
                         iTextSharp.text.Image img = notSetAlarm;
 
@@ -1209,7 +1209,7 @@ namespace SummaryReport
                                         // The view is sorted ascending by time, so this holds the
                                         // earliest alarm reading. It is shown under "First Alarm
                                         // Triggered".
-                                        lastTriggered = Convert.ToDateTime(alarmView[0]["ReadingDateTime"]);
+                                        firstTriggered = Convert.ToDateTime(alarmView[0]["ReadingDateTime"]);
                                         numberOfAlarms = alarmView.Count;
                                         // Time in alarm is one SampleRate per alarm reading. When
                                         // every reading is in alarm, N readings span only N - 1
@@ -1327,8 +1327,8 @@ namespace SummaryReport
                         alarmTable2.TotalWidth = 135f;
                         alarmTable2.LockedWidth = true;
                         alarmTable2.HorizontalAlignment = Element.ALIGN_CENTER;
-                        float[] alarmTable2Width2 = new float[] { 75, 60 };
-                        alarmTable2.SetWidths(alarmTable2Width2);
+                        float[] highAlarmWidth = new float[] { 75, 60 };
+                        alarmTable2.SetWidths(highAlarmWidth);
 
                         logoCell = new PdfPCell(new Phrase("High Alarm", subHeader));
                         logoCell.PaddingLeft = 5;
@@ -1340,7 +1340,7 @@ namespace SummaryReport
                         deviceStatus = blackHeader;
                         deviceStatusString = "Not Set";
                         int numberOfAlarms2 = -1, timeInAlarms2 = -1;
-                        DateTime? lastTriggered2 = null;
+                        DateTime? firstTriggered2 = null;
                         int longestAlarm2 = -1;
                         iTextSharp.text.Image img2 = notSetAlarm;
 
@@ -1378,7 +1378,7 @@ namespace SummaryReport
                                         {
                                             timeInAlarms2 -= SampleRate; //accounting for first time frame
                                         }
-                                        lastTriggered2 = Convert.ToDateTime(alarmView[0]["ReadingDateTime"]);
+                                        firstTriggered2 = Convert.ToDateTime(alarmView[0]["ReadingDateTime"]);
                                         deviceStatus = redReading;
                                         deviceStatusString = highLimit.ToString("N" + noDps) + readingsView[0]["ChannelUnit"].ToString();
 
@@ -1633,11 +1633,11 @@ namespace SummaryReport
                         Phrase maxPhrase = new Phrase();
                         // The maximum needs a separate view sorted descending. Ties still resolve
                         // to the earliest time because time stays ascending.
-                        DataView extraView = new DataView(readings);
-                        extraView.RowFilter = "Channel = " + kvp.Key;
-                        extraView.Sort = "Reading desc, ReadingDateTime asc";
-                        maxPhrase.Add(new Chunk(Convert.ToDouble(extraView[0]["Reading"]).ToString("N" + noDps) + extraView[0]["ChannelUnit"].ToString(), title));
-                        maxPhrase.Add(new Chunk("  " + getDate(Convert.ToDateTime(extraView[0]["ReadingDateTime"]), dateformat, timeformat), label));
+                        DataView maxView = new DataView(readings);
+                        maxView.RowFilter = "Channel = " + kvp.Key;
+                        maxView.Sort = "Reading desc, ReadingDateTime asc";
+                        maxPhrase.Add(new Chunk(Convert.ToDouble(maxView[0]["Reading"]).ToString("N" + noDps) + maxView[0]["ChannelUnit"].ToString(), title));
+                        maxPhrase.Add(new Chunk("  " + getDate(Convert.ToDateTime(maxView[0]["ReadingDateTime"]), dateformat, timeformat), label));
                         logoCell = new PdfPCell(maxPhrase);
                         logoCell.PaddingLeft = 5;
                         logoCell.PaddingBottom = 5;
@@ -1674,10 +1674,10 @@ namespace SummaryReport
                         channelInfoTable.AddCell(logoCell);
 
                         // Whichever branch runs, it must add exactly one cell to the 300-wide
-                        // first column, or every later cell shifts into the wrong column. The
-                        // resettable case nests two columns inside that cell to add mean kinetic
+                        // first column, or every later cell shifts into the wrong column. With
+                        // showMeanKinetic that cell nests two columns to add mean kinetic
                         // temperature.
-                        if (resettable)
+                        if (showMeanKinetic)
                         {
                             alarmTable1 = new PdfPTable(2);
                             alarmTable1.TotalWidth = 300f;
@@ -1747,7 +1747,7 @@ namespace SummaryReport
 
                         // Must follow the same branch as the label row above so that values line
                         // up under their labels.
-                        if (resettable)
+                        if (showMeanKinetic)
                         {
                             alarmTable1 = new PdfPTable(2);
                             alarmTable1.TotalWidth = 300f;
@@ -1806,9 +1806,9 @@ namespace SummaryReport
                             channelInfoTable.AddCell(logoCell);
                         }
 
-                        if (lastTriggered != null)
+                        if (firstTriggered != null)
                         {
-                            logoCell = new PdfPCell(new Phrase(getDate(Convert.ToDateTime(lastTriggered), dateformat, timeformat), label));
+                            logoCell = new PdfPCell(new Phrase(getDate(firstTriggered.Value, dateformat, timeformat), label));
                         }
                         else
                         {
@@ -1825,9 +1825,9 @@ namespace SummaryReport
                         logoCell.HorizontalAlignment = Element.ALIGN_LEFT;
                         logoCell.VerticalAlignment = Element.ALIGN_MIDDLE;
                         channelInfoTable.AddCell(logoCell);
-                        if (lastTriggered2 != null)
+                        if (firstTriggered2 != null)
                         {
-                            logoCell = new PdfPCell(new Phrase(getDate(Convert.ToDateTime(lastTriggered2), dateformat, timeformat), label));
+                            logoCell = new PdfPCell(new Phrase(getDate(firstTriggered2.Value, dateformat, timeformat), label));
                         }
                         else
                         {
@@ -2064,12 +2064,11 @@ namespace SummaryReport
 
         /// <summary>
         /// Mean kinetic temperature: Tk = (ΔH/R) / -ln(mean of e^(-ΔH/(R·T))) with T in kelvin and
-        /// R = 8.314472 J/(mol·K). Here the local R already holds ΔH/R. If every reading is 25 °C,
-        /// the result is 25 °C.
+        /// R = 8.314472 J/(mol·K). If every reading is 25 °C, the result is 25 °C.
         /// </summary>
         static double meanKinetic(DataView readings, double DeltaHConstant, string unit)
         {
-            double R = DeltaHConstant / 8.314472;
+            double deltaHOverR = DeltaHConstant / 8.314472;
             double E = 0;
             for (int i = 0; i < readings.Count; i++)
             {
@@ -2084,7 +2083,7 @@ namespace SummaryReport
             }
             E = E / (double)readings.Count;
             double L = -Math.Log(E);
-            double result = R / L;
+            double result = deltaHOverR / L;
             result = result - 273.15;
             if (unit.ToLower().Contains("f"))
             {

@@ -96,7 +96,7 @@ namespace SummaryReport.Tests
         }
 
         [Fact]
-        public void Mean_kinetic_temperature_is_shown_for_a_resettable_channel()
+        public void Mean_kinetic_temperature_is_shown_when_the_channel_asks_for_it()
         {
             Session celsius = new Session().Channel(1, "Air", "°C", true, Tuple.Create(0, 25.0), Tuple.Create(60, 25.0));
             Assert.Equal(new[] { "25.00°C", "25.00°C" }, celsius.Render().From("First Alarm Triggered", 4).Skip(2));

@@ -45,9 +45,9 @@ namespace SummaryReport.Tests
             return Channel(channel, title, unit, false, values.Select((v, i) => Tuple.Create(i * SampleRate, v)).ToArray());
         }
 
-        public Session Channel(int channel, string title, string unit, bool resettable, params Tuple<int, double>[] secondsAndValues)
+        public Session Channel(int channel, string title, string unit, bool showMeanKinetic, params Tuple<int, double>[] secondsAndValues)
         {
-            ChannelInfo[channel] = new Dictionary<string, bool> { { title, resettable } };
+            ChannelInfo[channel] = new Dictionary<string, bool> { { title, showMeanKinetic } };
             foreach (Tuple<int, double> reading in secondsAndValues)
             {
                 Readings.Rows.Add(channel, reading.Item2, Start.AddSeconds(reading.Item1), unit);
