@@ -72,7 +72,7 @@ namespace SummaryReport
                 FontFactory.RegisterDirectories();
             }
 
-            Font deltaFont = iTextSharp.text.FontFactory.GetFont(("Arial"), "Identity-H", true, 10, iTextSharp.text.Font.NORMAL, black);
+            Font deltaFont = iTextSharp.text.FontFactory.GetFont("Arial", "Identity-H", true, 10, iTextSharp.text.Font.NORMAL, black);
 
             Font header = iTextSharp.text.FontFactory.GetFont("Helvetica", 30, iTextSharp.text.Font.BOLD, pdfUnitColour);
             Font subHeaderLabel = iTextSharp.text.FontFactory.GetFont("Helvetica", 12, iTextSharp.text.Font.NORMAL, black);
@@ -1001,7 +1001,7 @@ namespace SummaryReport
                             float[] channelInfoWidth = new float[] { 250f, 320f };
                             channelInfoTable.DefaultCell.PaddingLeft = 10;
                             channelInfoTable.SetWidths(channelInfoWidth);
-                            logoCell = new PdfPCell(new Phrase(("Dew Point"), subHeaderColour));
+                            logoCell = new PdfPCell(new Phrase("Dew Point", subHeaderColour));
                             logoCell.PaddingLeft = 5;
                             logoCell.BorderColor = pdfUnitColour; 
                             logoCell.BackgroundColor = pdfUnitColour;
@@ -1542,7 +1542,7 @@ namespace SummaryReport
                         Phrase minPhrase = new Phrase();
                         // The view is sorted by Reading then ReadingDateTime ascending, so row 0
                         // is the lowest reading and, among equal lows, the earliest.
-                        minPhrase.Add(new Chunk(Convert.ToDouble(readingsView[0]["Reading"], CultureInfo.InvariantCulture).ToString("N" + noDps) + readingsView[0]["ChannelUnit"].ToString(), title)); ;
+                        minPhrase.Add(new Chunk(Convert.ToDouble(readingsView[0]["Reading"], CultureInfo.InvariantCulture).ToString("N" + noDps) + readingsView[0]["ChannelUnit"].ToString(), title));
                         minPhrase.Add(new Chunk("  " + getDate(Convert.ToDateTime(readingsView[0]["ReadingDateTime"]), dateformat, timeformat), label));
                         logoCell = new PdfPCell(minPhrase);
                         logoCell.PaddingLeft = 5;
@@ -1955,7 +1955,7 @@ namespace SummaryReport
             imgCell.VerticalAlignment = Element.ALIGN_MIDDLE;
             graphTable.AddCell(imgCell);
        
-           graphTable.WriteSelectedRows(0, 1, 10, (deviceTop) - 20, cb);
+            graphTable.WriteSelectedRows(0, 1, 10, deviceTop - 20, cb);
             // The caller's bitmap is disposed here, so it must not be used after this call.
             GraphImage.Dispose();
 
@@ -1968,8 +1968,7 @@ namespace SummaryReport
         /// </summary>
         static double ctof(double c)
         {
-            double tempInF = Math.Round((1.8 * c) + 32, noDPs);
-            return Math.Round(tempInF, noDPs);
+            return Math.Round((1.8 * c) + 32, noDPs);
         }
         /// <summary>
         /// Converts Fahrenheit to Celsius, rounded to noDPs places. Example: 77 gives 25. Double
@@ -2081,7 +2080,7 @@ namespace SummaryReport
                 }
                 E += Math.Exp(-DeltaHConstant / (8.314472 * (temperature + 273.15)));
             }
-            E = E / (double)readings.Count;
+            E = E / readings.Count;
             double L = -Math.Log(E);
             double result = deltaHOverR / L;
             result = result - 273.15;
@@ -2101,7 +2100,7 @@ namespace SummaryReport
         /// </summary>
         static double dewPoint(double temperature, double humidity)
         {
-            double a = 0.66077 + (7.5 * Convert.ToDouble(temperature, CultureInfo.InvariantCulture) / (237.3 + Convert.ToDouble(temperature, CultureInfo.InvariantCulture))) + Math.Log10(Convert.ToDouble(humidity,CultureInfo.InvariantCulture)) - 2;
+            double a = 0.66077 + (7.5 * temperature / (237.3 + temperature)) + Math.Log10(humidity) - 2;
             return ((0.66077 - a) * 237.3) / (a - 8.16077);
         }
 
@@ -2120,10 +2119,8 @@ namespace SummaryReport
                     string result = "";
                     // At a daily rate or slower the result is whole days only, rounded down.
                     // Anything under a day gives "0d".
-                    int days = Convert.ToInt32(Math.Floor(Convert.ToDouble(duration, CultureInfo.InvariantCulture) / (3600.0 * 24.0)));
+                    int days = Convert.ToInt32(Math.Floor(duration / (3600.0 * 24.0)));
                     result = days + "d";
-                    result.Trim();
-                    duration -= (days * 3600) * 24;
 
                     return result;
                 }
@@ -2132,13 +2129,12 @@ namespace SummaryReport
                     string result = "";
                     if (duration >= (3600*24))
                     {
-                        int days = Convert.ToInt32(Math.Floor(Convert.ToDouble(duration, CultureInfo.InvariantCulture) / (3600.0 * 24.0)));
+                        int days = Convert.ToInt32(Math.Floor(duration / (3600.0 * 24.0)));
                         result = days + "d";
-                        result.Trim();
                         duration -= (days * 3600) * 24;
                     }
 
-                    int hours = Convert.ToInt32(Math.Floor(Convert.ToDouble(duration, CultureInfo.InvariantCulture) / 3600.0));
+                    int hours = Convert.ToInt32(Math.Floor(duration / 3600.0));
                     if (result == "")
                     {
                         result = hours + "h";
@@ -2147,8 +2143,6 @@ namespace SummaryReport
                     {
                         result = result + ", " + hours + "h";
                     }
-                    result.Trim();
-                    duration -= hours * 3600;
 
                     return result;
                 }
@@ -2157,16 +2151,15 @@ namespace SummaryReport
                     string result = "";
                     if (duration >= (3600 * 24))
                     {
-                        int days = Convert.ToInt32(Math.Floor(Convert.ToDouble(duration, CultureInfo.InvariantCulture) / (3600.0 * 24.0)));
+                        int days = Convert.ToInt32(Math.Floor(duration / (3600.0 * 24.0)));
                         result = days + "d";
-                        result.Trim();
                         duration -= (days * 3600) * 24;
                     }
                     // Once a larger unit has been written, each smaller unit is always shown, even
                     // when zero. Example: 90000 s at a rate of 60 gives "1d, 1h, 0m".
                     if (duration >= 3600 || result != "")
                     {
-                        int hours = Convert.ToInt32(Math.Floor(Convert.ToDouble(duration, CultureInfo.InvariantCulture) / 3600.0));
+                        int hours = Convert.ToInt32(Math.Floor(duration / 3600.0));
                         if (result == "")
                         {
                             result = hours + "h";
@@ -2175,11 +2168,10 @@ namespace SummaryReport
                         {
                             result = result + ", " + hours + "h";
                         }
-                        result.Trim();
                         duration -= hours * 3600;
                     }
 
-                    int minutes = Convert.ToInt32(Math.Floor(Convert.ToDouble(duration, CultureInfo.InvariantCulture) / 60.0));
+                    int minutes = Convert.ToInt32(Math.Floor(duration / 60.0));
                     if (result == "")
                     {
                         result = minutes + "m";
@@ -2188,9 +2180,6 @@ namespace SummaryReport
                     {
                         result = result + ", " + minutes + "m";
                     }
-                    result.Trim();
-
-                    duration -= minutes * 60;
 
                     return result;
 
@@ -2200,14 +2189,13 @@ namespace SummaryReport
                     string result = "";
                     if (duration >= (3600 * 24))
                     {
-                        int days = Convert.ToInt32(Math.Floor(Convert.ToDouble(duration, CultureInfo.InvariantCulture) / (3600.0 * 24.0)));
+                        int days = Convert.ToInt32(Math.Floor(duration / (3600.0 * 24.0)));
                         result = days + "d";
-                        result.Trim();
                         duration -= (days * 3600) * 24;
                     }
                     if (duration >= 3600 || result != "")
                     {
-                        int hours = Convert.ToInt32(Math.Floor(Convert.ToDouble(duration, CultureInfo.InvariantCulture) / 3600.0));
+                        int hours = Convert.ToInt32(Math.Floor(duration / 3600.0));
                         if (result == "")
                         {
                             result = hours + "h";
@@ -2216,12 +2204,11 @@ namespace SummaryReport
                         {
                             result = result + ", " + hours + "h";
                         }
-                        result.Trim();
                         duration -= hours * 3600;
                     }
                     if (duration >= 60 || result != "")
                     {
-                        int minutes = Convert.ToInt32(Math.Floor(Convert.ToDouble(duration, CultureInfo.InvariantCulture) / 60.0));
+                        int minutes = Convert.ToInt32(Math.Floor(duration / 60.0));
                         if (result == "")
                         {
                             result = minutes + "m";
@@ -2230,7 +2217,6 @@ namespace SummaryReport
                         {
                             result = result + ", " + minutes + "m";
                         }
-                        result.Trim();
                         duration -= minutes * 60;
                     }
 
@@ -2276,24 +2262,22 @@ namespace SummaryReport
             {
                 try
                 {
-                    string totalFormat = timeformat;
-                    result = datein.ToString(totalFormat) + " " + datein.ToShortDateString();
+                    result = datein.ToString(timeformat) + " " + datein.ToShortDateString();
                 }
                 catch
                 {
-                    result = result = datein.ToLongTimeString() + " " + datein.ToShortDateString();
+                    result = datein.ToLongTimeString() + " " + datein.ToShortDateString();
                 }
             }
             else if (dateformat.Trim() != "")
             {
                 try
                 {
-                    string totalFormat = dateformat;
-                    result = datein.ToLongTimeString() + " " + datein.ToString(totalFormat);
+                    result = datein.ToLongTimeString() + " " + datein.ToString(dateformat);
                 }
                 catch
                 {
-                    result = result = datein.ToLongTimeString() + " " + datein.ToShortDateString();
+                    result = datein.ToLongTimeString() + " " + datein.ToShortDateString();
                 }
             }
             else
