@@ -63,9 +63,9 @@ namespace SummaryReport
             string systemFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.System);
             if (systemFolder != "")
             {
-                System.IO.DirectoryInfo dirs = System.IO.Directory.GetParent(systemFolder);
-                string config = System.IO.Path.Combine(dirs.FullName, "Fonts");
-                FontFactory.RegisterDirectory(config);
+                System.IO.DirectoryInfo windowsFolder = System.IO.Directory.GetParent(systemFolder);
+                string fontsFolder = System.IO.Path.Combine(windowsFolder.FullName, "Fonts");
+                FontFactory.RegisterDirectory(fontsFolder);
             }
             else
             {
@@ -299,16 +299,16 @@ namespace SummaryReport
             // below, so the other channels are assumed to have the same number of readings.
             int numberOfReadings = batteryView.Count;
 
-            string sampleRate = "";
+            string sampleRateText = "";
             // A rate not listed in setupConstants is shown as plain seconds, for example 45 gives
             // "45 seconds".
             try
             {
-                sampleRate = sampleRates[SampleRate];
+                sampleRateText = sampleRates[SampleRate];
             }
             catch
             {
-                sampleRate = SampleRate + " seconds";
+                sampleRateText = SampleRate + " seconds";
             }
 
             // The elapsed text is cut to the resolution of the sample rate. See getElapsed.
@@ -366,7 +366,7 @@ namespace SummaryReport
                 logoCell.HorizontalAlignment = Element.ALIGN_RIGHT;
                 logoCell.VerticalAlignment = Element.ALIGN_MIDDLE;
                 deviceInfo.AddCell(logoCell);
-                logoCell = new PdfPCell(new Phrase(sampleRate, label));
+                logoCell = new PdfPCell(new Phrase(sampleRateText, label));
                 logoCell.Border = 0;
                 logoCell.VerticalAlignment = Element.ALIGN_MIDDLE;
                 logoCell.PaddingLeft = 10f;
@@ -517,7 +517,7 @@ namespace SummaryReport
                 logoCell.HorizontalAlignment = Element.ALIGN_RIGHT;
                 logoCell.VerticalAlignment = Element.ALIGN_TOP;
                 deviceInfo.AddCell(logoCell);
-                logoCell = new PdfPCell(new Phrase(sampleRate, label));
+                logoCell = new PdfPCell(new Phrase(sampleRateText, label));
                 logoCell.Border = 0;
                 logoCell.VerticalAlignment = Element.ALIGN_TOP;
                 logoCell.PaddingLeft = 10f;
@@ -919,14 +919,14 @@ namespace SummaryReport
                 readingsView.RowFilter = "Channel = " + kvp.Key;
                 readingsView.Sort = "Reading asc, ReadingDateTime asc";
                 Dictionary<string, bool> channelInfo = kvp.Value;
-                string channelData = "";
+                string channelTitle = "";
                 bool showMeanKinetic = false;
 
                 // Only the first entry of the inner dictionary is used: its key is the channel
                 // title and its value says whether mean kinetic temperature is shown.
                 foreach (KeyValuePair<string, bool> kvp2 in channelInfo)
                 {
-                    channelData = kvp2.Key;
+                    channelTitle = kvp2.Key;
                     showMeanKinetic = kvp2.Value;
                     break;
                 }
@@ -934,7 +934,7 @@ namespace SummaryReport
                 // A channel is treated as dew point purely by its name: spaces are removed and the
                 // comparison ignores case. Such a channel gets the smaller block with no alarm
                 // columns.
-                if (channelData.ToLower().Replace(" ", "").Contains("dewpoint"))
+                if (channelTitle.ToLower().Replace(" ", "").Contains("dewpoint"))
                 {
                     Console.WriteLine("In dew point loop... Readings: " + readingsView.Count);
                     if (readingsView.Count > 0)
@@ -1150,7 +1150,7 @@ namespace SummaryReport
                         float[] channelInfoWidth = new float[] { 300f, 135f, 135f };
                         channelInfoTable.DefaultCell.PaddingLeft = 10;
                         channelInfoTable.SetWidths(channelInfoWidth);
-                        logoCell = new PdfPCell(new Phrase(channelData, subHeaderColour));
+                        logoCell = new PdfPCell(new Phrase(channelTitle, subHeaderColour));
                         logoCell.PaddingLeft = 5;
                         logoCell.BorderColor = pdfUnitColour; 
                         logoCell.BackgroundColor = pdfUnitColour;
@@ -1210,7 +1210,6 @@ namespace SummaryReport
                                         // earliest alarm reading. It is shown under "First Alarm
                                         // Triggered".
                                         firstTriggered = Convert.ToDateTime(alarmView[0]["ReadingDateTime"]);
-                                        numberOfAlarms = alarmView.Count;
                                         // Time in alarm is one SampleRate per alarm reading. When
                                         // every reading is in alarm, N readings span only N - 1
                                         // intervals, so one sample is removed. Example: 10
@@ -1370,7 +1369,6 @@ namespace SummaryReport
                                     if (alarmView.Count > 0)
                                     {
                                         img2 = alarmTriggered;
-                                        numberOfAlarms2 = alarmView.Count;
                                         // Same one-sample adjustment as for the low alarm when
                                         // every reading is above the high limit.
                                         timeInAlarms2 = alarmView.Count * SampleRate;
