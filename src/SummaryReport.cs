@@ -583,8 +583,8 @@ namespace SummaryReport
 
                 signaturePanel.TotalWidth = 570f;
                 signaturePanel.HorizontalAlignment = Element.ALIGN_CENTER;
-                float[] signaturePanelWidths = new float[] { 300f, 270f };
-                signaturePanel.SetWidths(signaturePanelWidths);
+                float[] signaturePanelWidth = new float[] { 300f, 270f };
+                signaturePanel.SetWidths(signaturePanelWidth);
 
                 logoCell = new PdfPCell(deviceInfo);
                 logoCell.Border = 0;
@@ -595,8 +595,8 @@ namespace SummaryReport
                 PdfPTable signatureBox = new PdfPTable(2);
                 signatureBox.TotalWidth = 270f;
                 signatureBox.HorizontalAlignment = Element.ALIGN_CENTER;
-                float[] signatureBoxWidths = new float[] { 90, 180};
-                signatureBox.SetWidths(signatureBoxWidths);
+                float[] signatureBoxWidth = new float[] { 90, 180};
+                signatureBox.SetWidths(signatureBoxWidth);
 
                 DataRow SignatureRow = null;
                 // An empty Signatures table still draws the box, with every field shown as "N/A".
